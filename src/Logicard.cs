@@ -714,7 +714,7 @@ namespace Mravenci
 		private Bitmap bitmapFromFile(string file)
 		{
 			if (File.Exists(currentDir + @"\" + project + @"\" + file))
-				return new Bitmap(currentDir + @"\" + project + @"\" + file);
+				return new Bitmap(File.OpenRead(currentDir + @"\" + project + @"\" + file));
 			else
 			{
 				log("ERROR: Bitmap \"" + currentDir + @"\" + project + @"\" + file + "\" not found!", true);
@@ -908,13 +908,13 @@ namespace Mravenci
 		public Logicard (string p)
 		{
 			// With no argument, the last *.xml file in the program folder names the project. The
-			// -5 strips the backslash and ".xml".
+			// -5 strips the path separator and ".xml".
 			if (p=="")
 			{
 			string[] files = System.IO.Directory.GetFiles(currentDir, "*.xml");
 			if (files.Length>0)
 			foreach(string f in files)
-				project = f.Substring(f.LastIndexOf(@"\")+1, f.Length-f.LastIndexOf(@"\")-5);
+				project = f.Substring(f.LastIndexOf(Path.DirectorySeparatorChar)+1, f.Length-f.LastIndexOf(Path.DirectorySeparatorChar)-5);
 			}
 			else
 				project = p;
