@@ -1762,17 +1762,17 @@ namespace Mravenci
 					minCost1 = c.c_res1+c.c_res2+c.c_res3;
 
 					if (c.d_tgt1>0)
-						if (aiAttackCardIndex<0 || cards[aiAttackCardIndex]==null)
+						if (aiAttackCardIndex<0 || cards[((Player)p[ap]).cards[aiAttackCardIndex]]==null)
 							aiAttackCardIndex = ii;
 						else
-							if (c.d_tgt1>((Card)cards[aiAttackCardIndex]).d_tgt1)
+							if (c.d_tgt1>((Card)cards[((Player)p[ap]).cards[aiAttackCardIndex]]).d_tgt1)
 								aiAttackCardIndex = ii;
 
 					if (c.d_def1>0)
-						if (aiSafeCardIndex<0 || cards[aiSafeCardIndex]==null)
+						if (aiSafeCardIndex<0 || cards[((Player)p[ap]).cards[aiSafeCardIndex]]==null)
 							aiSafeCardIndex = ii;
 						else
-							if (c.d_def1>((Card)cards[aiSafeCardIndex]).d_def1)
+							if (c.d_def1>((Card)cards[((Player)p[ap]).cards[aiSafeCardIndex]]).d_def1)
 								aiSafeCardIndex = ii;
 
 					if (mcst <= minCost1)
