@@ -1575,6 +1575,7 @@ namespace Mravenci
 			((Player)p[opp]).res3 += card.d_res32 - card.steal3;
 
 			((Player)p[opp]).tgt += card.d_tgt2;
+			((Player)p[opp]).def += card.d_def2;
 			
 			((Player)p[opp]).check();
 

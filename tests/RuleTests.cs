@@ -12,7 +12,7 @@ namespace Mravenci.Tests
 	public class RuleTests
 	{
 		const string Effects = "<card><id>m</id><res1c>2</res1c><res2c>1</res2c><res3c>1</res3c><lab11>1</lab11><res21>2</res21><lab21>-5</lab21>"
-			+ "<tgt1>2</tgt1><def1>3</def1><lab32>-3</lab32><res12>-9</res12><ste3>9</ste3><tgt2>-4</tgt2></card>"
+			+ "<tgt1>2</tgt1><def1>3</def1><lab32>-3</lab32><res12>-9</res12><ste3>9</ste3><tgt2>-4</tgt2><def2>-12</def2></card>"
 			+ "<card><id>a</id><att1>3</att1><att2>10</att2></card>"
 			+ "<card><id>t</id><tgt1>5</tgt1></card>";
 
@@ -24,8 +24,8 @@ namespace Mravenci.Tests
 				t.P(1).res3 = 4;
 				t.Call("doAction", 0, "m");
 				Assert.Equal(new[] { 3, 3, 6, 1, 8, 32, 13 }, new[] { t.P(0).res1, t.P(0).lab1, t.P(0).res2, t.P(0).lab2, t.P(0).res3, t.P(0).tgt, t.P(0).def });
-				// The steal gives only the 4 the opponent held; its stocks and production stay at 0 and 1.
-				Assert.Equal(new[] { 0, 0, 1, 26 }, new[] { t.P(1).res1, t.P(1).res3, t.P(1).lab3, t.P(1).tgt });
+				// The steal gives only the 4 the opponent held; its stocks, production and wall stay at 0, 1 and 0.
+				Assert.Equal(new[] { 0, 0, 1, 26, 0 }, new[] { t.P(1).res1, t.P(1).res3, t.P(1).lab3, t.P(1).tgt, t.P(1).def });
 
 				t.P(1).def = 4;
 				t.Call("doAction", 1, "a");
