@@ -1285,21 +1285,18 @@ namespace Mravenci
 			log("INTRO: game");
 
 			this.bg.Tag = "ok";
-			this.menuItem2_Click(sender, e);
 
 			this.bg.Click -= new EventHandler(this.intro);
 			this.bg.SendToBack();
 			this.bg.Image = bitmapFromFile("bg.jpg");
 			this.bg.Refresh();
 			this.cardPanel.Visible = true;
+			this.menuItem2_Click(sender, e);
 
 			if (server!="")
 			{
 				sendToClient("START 1 2 3 4 5 6 7 8");
 			}
-			else
-			if (((Player)p[ap]).conn!="")
-				AI();
 
 			}
 		}
@@ -1831,7 +1828,8 @@ namespace Mravenci
 
 		/// <summary>
 		/// Resets both players, deals 8 fresh cards each and counts the match in the XML file.
-		/// Coming from the menu before the intro has run, it starts the intro as well.
+		/// Coming from the menu before the intro has run, it leaves the start to the intro. A game
+		/// that starts on the computer's turn begins with its move.
 		/// </summary>
 		private void menuItem2_Click(object sender, System.EventArgs e)
 		{
@@ -1844,7 +1842,7 @@ namespace Mravenci
 			{
 				this.bg.Tag = "ok";
 				this.intro(sender, e);
-				snd("labup");
+				return;
 			}
 			else
 				if (!game)
@@ -1877,6 +1875,9 @@ namespace Mravenci
 
 			matches++;
 			updateXmlNode(currentDir+ @"\" + project + ".xml", "/logicard/conf/matches", matches.ToString());
+
+			if (((Player)p[ap]).conn=="ai")
+				AI();
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace Mravenci.Tests
 	/// </summary>
 	public class JobTests
 	{
-		static void Click(Control c)
+		internal static void Click(Control c)
 		{
 			typeof(Control).GetMethod("OnClick", Table.All).Invoke(c, new object[] { EventArgs.Empty });
 		}
@@ -79,8 +79,10 @@ namespace Mravenci.Tests
 		[Fact]
 		public void NewGameResetsBothSidesAndCountsTheMatch()
 		{
-			using (Table t = new Table("job4", Table.Players + "<matches>0</matches>").Start())
+			using (Table t = new Table("job4", Table.Players + "<matches>0</matches>").Open())
 			{
+				((MenuItem)t.Get("menuItem2")).PerformClick();
+				Assert.True(((Panel)t.Get("cardPanel")).Visible);
 				Assert.Equal("1", t.Saved("/logicard/conf/matches"));
 				t.P(0).tgt = 50;
 				t.P(1).res2 = 0;

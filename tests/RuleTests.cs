@@ -56,6 +56,19 @@ namespace Mravenci.Tests
 		}
 
 		[Fact]
+		public void AGameOnTheComputersTurnBeginsWithItsMove()
+		{
+			using (Table t = new Table("rule3", Table.Players + "<ap>1</ap>", "<card><id>w</id><res1c>1</res1c><att2>40</att2></card>").Open())
+			{
+				Assert.Contains("Vyhrál Počítač.", Table.Modal(() => { t.Key(Keys.A); t.Key(Keys.A); }));
+				Assert.Contains("Vyhrál Počítač.", Table.Modal(() => JobTests.Click((PictureBox)t.Get("bg"))));
+				Assert.Contains("Vyhrál Počítač.", Table.Modal(() => t.Key(Keys.F5)));
+				Assert.Equal("3", t.Saved("/logicard/conf/player[2]/@score"));
+				Assert.Equal(new[] { 0, 4 }, new[] { t.P(0).tgt, t.P(1).res1 });
+			}
+		}
+
+		[Fact]
 		public void OnlyPositiveCostsBlockACard()
 		{
 			Logicard.Player player = new Logicard.Player("Hráč", "", "0");
