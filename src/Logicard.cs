@@ -1024,12 +1024,14 @@ namespace Mravenci
 
 			Card card = (Card)cards[g];
 
-			// In "hasres" mode a card is redrawn until the active player can afford it. This never
-			// ends if no card in the deck is affordable.
+			// In "hasres" mode a card is redrawn until the active player can afford it. If no card
+			// in the deck is affordable, the drawn card stands.
 			if (hasResourcesOnly)
 			{
 			if (!((Player)p[ap]).checkCardResources(card))
-				g = getCard(round);
+				foreach (string id in crds)
+					if (((Player)p[ap]).checkCardResources((Card)cards[id]))
+						return getCard(round);
 			}
 			else
 			{
@@ -1314,7 +1316,7 @@ namespace Mravenci
 			translate();
 
 			// Doubled coordinates are used only when the form reports 192-DPI auto scaling.
-			scale = (this.AutoScaleDimensions.Width==192) ? new SizeF(2f, 2f) : new SizeF(1f, 1f);
+			scale = (this.CurrentAutoScaleDimensions.Width==192) ? new SizeF(2f, 2f) : new SizeF(1f, 1f);
 
 			bg.Image = bitmapFromFile("title.jpg");
 	
@@ -1618,7 +1620,7 @@ namespace Mravenci
 
 			bg.Refresh();
 
-			if (card.sound != null)
+			if (card.sound != "")
 			{
 				snd(card.sound);
 				Thread.Sleep(1000);
@@ -1828,7 +1830,7 @@ namespace Mravenci
 
 		/// <summary>
 		/// Resets both players, deals 8 fresh cards each and counts the match in the XML file.
-		/// Coming from the menu before the intro has run, it leaves the start to the intro. A game
+		/// Coming from the menu before the table is shown, it leaves the start to the intro. A game
 		/// that starts on the computer's turn begins with its move.
 		/// </summary>
 		private void menuItem2_Click(object sender, System.EventArgs e)
@@ -1838,7 +1840,7 @@ namespace Mravenci
 			card.Visible = false;
 			card.Refresh();
 
-			if (bg.Tag==null && sender is MenuItem)
+			if ((bg.Tag==null||bg.Tag.ToString()=="intro") && sender is MenuItem)
 			{
 				this.bg.Tag = "ok";
 				this.intro(sender, e);
@@ -2464,7 +2466,7 @@ namespace Mravenci
 						g.DrawString(Text, drawFont, drawBrush, ClientRectangle);
 					}
 
-					g.Dispose(); 
+					drawBrush.Dispose();
 				} 
 			}
 		}

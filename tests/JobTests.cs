@@ -243,6 +243,13 @@ namespace Mravenci.Tests
 				Assert.DoesNotContain("x", t.P(0).cards);
 				Assert.DoesNotContain("x", t.P(1).cards);
 				Assert.Contains("loadXML", File.ReadAllText("_job13.log"));
+				// With nothing in the deck affordable any more, the drawn card stands.
+				t.Hand(0, "z");
+				t.Hand(1, "x");
+				t.P(0).res1 = 2;
+				t.P(0).res2 = t.P(0).res3 = 0;
+				t.Click(0, MouseButtons.Left);
+				Assert.Equal(new[] { 2, 33 }, new[] { (int)t.Get("rounds"), t.P(0).tgt });
 			}
 		}
 	}
