@@ -775,7 +775,7 @@ namespace Mravenci
 					Byte[] buffer = new Byte[16];
 					int lngRevBuffer = socket.Receive (buffer, buffer.Length, 0);
 					string r = Encoding.ASCII.GetString (buffer, 0, buffer.Length);
-					log("getFromClient " + r.ToString());
+					log("getFromClient " + r);
 					return r;
 				}
 				}
@@ -785,7 +785,7 @@ namespace Mravenci
 		private void sendToClient(string dataToSend)
 		{
 			ASCIIEncoding encoder = new ASCIIEncoding();
-			log("sendToClientS " + dataToSend.ToString());			
+			log("sendToClientS " + dataToSend);			
 			sendToClient(encoder.GetBytes(dataToSend));
 		}
 
@@ -808,7 +808,7 @@ namespace Mravenci
 			string returnData=string.Empty;
 			int bytesRead = nwStream.Read(bytesToRead, 0, bytesToRead.Length);
 			returnData = Encoding.ASCII.GetString(bytesToRead, 0, bytesRead);
-			log("getFromServer " + returnData.ToString());
+			log("getFromServer " + returnData);
 			nwStream.Close();
 			return returnData;
 		}
@@ -1014,7 +1014,7 @@ namespace Mravenci
 
 		private string getCard()
 		{
-			return getCard((int)random.Next(1, 3));
+			return getCard(random.Next(1, 3));
 		}
 
 		private string getCard(int round)
@@ -1172,7 +1172,7 @@ namespace Mravenci
 						// the first definition wins.
 						case XmlNodeType.EndElement:
 							if (scne == "cards")
-							if (r.Name.ToString () == "card")
+							if (r.Name == "card")
 							{
 								// When <id>.png is missing, the card back stands in for the image
 								// and imgNoRes stays null.
@@ -1556,11 +1556,11 @@ namespace Mravenci
 			// A steal gives the active player no more than the opponent holds. For example, with
 			// the opponent at res1 = 3 and steal1 = 5, the active player gains 3.
 			if (card.steal1 > 0)
-				((Player)p[ap]).res1 += (int)System.Math.Min(((Player)p[opp]).res1, card.steal1);
+				((Player)p[ap]).res1 += System.Math.Min(((Player)p[opp]).res1, card.steal1);
 			if (card.steal2 > 0)
-				((Player)p[ap]).res2 += (int)System.Math.Min(((Player)p[opp]).res2, card.steal2);
+				((Player)p[ap]).res2 += System.Math.Min(((Player)p[opp]).res2, card.steal2);
 			if (card.steal3 > 0)
-				((Player)p[ap]).res3 += (int)System.Math.Min(((Player)p[opp]).res3, card.steal3);
+				((Player)p[ap]).res3 += System.Math.Min(((Player)p[opp]).res3, card.steal3);
 
 			((Player)p[ap]).check();
 
@@ -1662,7 +1662,7 @@ namespace Mravenci
 
 		private void getP1stats()
 		{
-			Logicard.Player p = ((Player)this.p[0]);
+			Player p = (Player)this.p[0];
 
 			p11.Text = p.lab1 + "\n" + p.res1;
 			p11.Refresh();
@@ -1680,7 +1680,7 @@ namespace Mravenci
 			// of 287 at scale 1 gives k = 1.87. A tower of 30 then becomes round(56.1) + 10 = 66
 			// pixels high, with Top = 287 - 50 - 66 = 171. Values are clamped to 0..100 before
 			// scaling.
-			double k = (double)((this.ClientSize.Height - (int)(scale.Height*100)))/(100);
+			double k = (double)(this.ClientSize.Height - (int)(scale.Height*100))/100;
 
 			p1def.Height = (int)(System.Math.Round(System.Math.Max(0, System.Math.Min(100, p.def)) * k)+1);
 			p1def.Top = this.ClientSize.Height - (int)(50*scale.Height) - p1def.Height;
@@ -1695,7 +1695,7 @@ namespace Mravenci
 
 		private void getP2stats()
 		{
-			Logicard.Player p = ((Player)this.p[1]);
+			Player p = (Player)this.p[1];
 
 			p21.Text = p.lab1 + "\n" + p.res1;
 			p21.Refresh();
@@ -1709,7 +1709,7 @@ namespace Mravenci
 			p2b.Text = p.tgt + "\n" + p.def;
 			p2b.Refresh();
 
-			double k = (double)((this.ClientSize.Height - (int)(scale.Height*100)))/(100);
+			double k = (double)(this.ClientSize.Height - (int)(scale.Height*100))/100;
 
 			p2def.Height = (int)(System.Math.Round(System.Math.Max(0, System.Math.Min(100, p.def)) * k)+1);
 			p2def.Top = this.ClientSize.Height - (int)(50*scale.Height) - p2def.Height;
@@ -2457,9 +2457,9 @@ namespace Mravenci
 						gfx.Dispose();
 
 						if (this.TextAlign == ContentAlignment.TopCenter)
-							g.DrawString(Text, drawFont, drawBrush, ( Width - (int)strSize.Width ) / 2, (float) 0);
+							g.DrawString(Text, drawFont, drawBrush, ( Width - (int)strSize.Width ) / 2, 0);
 						else
-							g.DrawString(Text, drawFont, drawBrush, Width - (int)strSize.Width, (float) 0);
+							g.DrawString(Text, drawFont, drawBrush, Width - (int)strSize.Width, 0);
 					}
 					else
 					{
