@@ -686,9 +686,7 @@ namespace Mravenci
 			{
 				log("playSound NEW: " + sound);
 
-				Sound snd;
-
-				snd = new Sound(currentDir + @"\" + project + @"\" + sound + ".wav");
+				Sound snd = new Sound(currentDir + @"\" + project + @"\" + sound + ".wav");
 
 				snd.Play();
 
@@ -700,7 +698,6 @@ namespace Mravenci
 				else
 				{
 					sounds[sound] = snd;
-					snd = null;
 				}
 			}
 			else
@@ -773,7 +770,7 @@ namespace Mravenci
 				{
 					// Reads at most 16 bytes from the first accepted connection.
 					Byte[] buffer = new Byte[16];
-					int lngRevBuffer = socket.Receive (buffer, buffer.Length, 0);
+					socket.Receive (buffer, buffer.Length, 0);
 					string r = Encoding.ASCII.GetString (buffer, 0, buffer.Length);
 					log("getFromClient " + r);
 					return r;
@@ -805,9 +802,8 @@ namespace Mravenci
 			client = new TcpClient(server, port);
 			NetworkStream nwStream = client.GetStream();
 			byte[] bytesToRead = new byte[16];
-			string returnData=string.Empty;
 			int bytesRead = nwStream.Read(bytesToRead, 0, bytesToRead.Length);
-			returnData = Encoding.ASCII.GetString(bytesToRead, 0, bytesRead);
+			string returnData = Encoding.ASCII.GetString(bytesToRead, 0, bytesRead);
 			log("getFromServer " + returnData);
 			nwStream.Close();
 			return returnData;
@@ -900,7 +896,6 @@ namespace Mravenci
 			{
 				alert(e.Message);
 			}
-			document = null;
 		}
 
 		// Main
