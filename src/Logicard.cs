@@ -770,7 +770,7 @@ namespace Mravenci
 				{
 					// Reads at most 16 bytes from the first accepted connection.
 					Byte[] buffer = new Byte[16];
-					socket.Receive (buffer, buffer.Length, 0);
+					socket.Receive (buffer, buffer.Length, SocketFlags.None);
 					string r = Encoding.ASCII.GetString (buffer, 0, buffer.Length);
 					log("getFromClient " + r);
 					return r;
@@ -790,7 +790,7 @@ namespace Mravenci
 		private void sendToClient(byte[] dataToSend)
 		{
 			log("sendToClient " + dataToSend.ToString());
-			socket.Send (dataToSend, dataToSend.Length, 0);
+			socket.Send (dataToSend, dataToSend.Length, SocketFlags.None);
 		}
 
 		// Client
