@@ -1725,61 +1725,61 @@ namespace Mravenci
 		{
 			log("AI");
 
-			int minCost = -1;
-			int minCost1 = 0;
-			int minCostI = -1;
+			int maxCost = -1;
+			int cost = 0;
+			int maxCostIndex = -1;
 
-			int mcst = 0;
-			int cmdd = 0;
+			int discardCost = 0;
+			int discardIndex = 0;
 
-			int aiSafeCardIndex = -1;
-			int aiAttackCardIndex = -1;
+			int aiWallCardIndex = -1;
+			int aiTowerCardIndex = -1;
 
 			for (int ii=0; ii<((Player)p[ap]).cards.Length; ii++)
 			{
-				bool cr = true;
+				bool affordable = true;
 				Card c = (Card)cards[((Player)p[ap]).cards[ii]];
 
 				if (c.c_res1>0)
 					if (c.c_res1>((Player)p[ap]).res1)
-						cr = false;
+						affordable = false;
 
 				if (c.c_res2>0)
 					if (c.c_res2>((Player)p[ap]).res2)
-						cr = false;
+						affordable = false;
 
 				if (c.c_res3>0)
 					if (c.c_res3>((Player)p[ap]).res3)
-						cr = false;
+						affordable = false;
 
-				if (cr)
+				if (affordable)
 				{
-					minCost1 = c.c_res1+c.c_res2+c.c_res3;
+					cost = c.c_res1+c.c_res2+c.c_res3;
 
 					if (c.d_tgt1>0)
-						if (aiAttackCardIndex<0 || cards[((Player)p[ap]).cards[aiAttackCardIndex]]==null)
-							aiAttackCardIndex = ii;
+						if (aiTowerCardIndex<0 || cards[((Player)p[ap]).cards[aiTowerCardIndex]]==null)
+							aiTowerCardIndex = ii;
 						else
-							if (c.d_tgt1>((Card)cards[((Player)p[ap]).cards[aiAttackCardIndex]]).d_tgt1)
-								aiAttackCardIndex = ii;
+							if (c.d_tgt1>((Card)cards[((Player)p[ap]).cards[aiTowerCardIndex]]).d_tgt1)
+								aiTowerCardIndex = ii;
 
 					if (c.d_def1>0)
-						if (aiSafeCardIndex<0 || cards[((Player)p[ap]).cards[aiSafeCardIndex]]==null)
-							aiSafeCardIndex = ii;
+						if (aiWallCardIndex<0 || cards[((Player)p[ap]).cards[aiWallCardIndex]]==null)
+							aiWallCardIndex = ii;
 						else
-							if (c.d_def1>((Card)cards[((Player)p[ap]).cards[aiSafeCardIndex]]).d_def1)
-								aiSafeCardIndex = ii;
+							if (c.d_def1>((Card)cards[((Player)p[ap]).cards[aiWallCardIndex]]).d_def1)
+								aiWallCardIndex = ii;
 
-					if (mcst <= minCost1)
+					if (discardCost <= cost)
 					{
-						mcst = minCost1;
-						cmdd = ii;
+						discardCost = cost;
+						discardIndex = ii;
 					}
 
-					if (minCost <= minCost1)
+					if (maxCost <= cost)
 					{
-						minCost = minCost1;
-						minCostI = ii;
+						maxCost = cost;
+						maxCostIndex = ii;
 					}
 				}
 			}
@@ -1787,20 +1787,20 @@ namespace Mravenci
 			snd("card");
 			Thread.Sleep(600);
 			
-			if (minCostI > -1)
+			if (maxCostIndex > -1)
 			{
 				this.card.Visible = true;
-				int play = minCostI;
+				int play = maxCostIndex;
 
-				if (minCost < 20)
+				if (maxCost < 20)
 				{
-				if (((Player)p[ap]).tgt<10 && aiAttackCardIndex>-1)
-					play = aiAttackCardIndex;
+				if (((Player)p[ap]).tgt<10 && aiTowerCardIndex>-1)
+					play = aiTowerCardIndex;
 				else
-				if (((Player)p[ap]).def<5 && aiSafeCardIndex>-1)
-					play = aiSafeCardIndex;
+				if (((Player)p[ap]).def<5 && aiWallCardIndex>-1)
+					play = aiWallCardIndex;
 				}
-				log("AI playCard: " + ((Player)p[ap]).cards[minCostI]);
+				log("AI playCard: " + ((Player)p[ap]).cards[maxCostIndex]);
 
 				card.Image = ((Card)cards[((Player)p[ap]).cards[play]]).img;
 				card.Refresh();
@@ -1810,12 +1810,12 @@ namespace Mravenci
 			}
 			else
 			{
-				log("AI discardCard: " + ((Player)p[ap]).cards[cmdd]);
+				log("AI discardCard: " + ((Player)p[ap]).cards[discardIndex]);
 
-				card.Image = ((Card)cards[((Player)p[ap]).cards[cmdd]]).imgNoRes;
+				card.Image = ((Card)cards[((Player)p[ap]).cards[discardIndex]]).imgNoRes;
 				card.Refresh();
 				
-				((Player)p[ap]).cards[cmdd] = getCard();
+				((Player)p[ap]).cards[discardIndex] = getCard();
 			}
 
 			// This starts the next turn. If the next player is also "ai", newRound calls AI again,
