@@ -61,7 +61,7 @@ namespace Mravenci
 		private System.ComponentModel.IContainer components = null;
 
 		Hashtable cards = new Hashtable();
-		ArrayList crds = new ArrayList();
+		ArrayList cardIds = new ArrayList();
 		Hashtable sounds = new Hashtable();
 		Hashtable lang = new Hashtable();
 		ArrayList p = new ArrayList();
@@ -84,7 +84,7 @@ namespace Mravenci
 		int matches = 0;
 		int rndSeed = 0;
 		int maxCardLevel = 0;
-		long atime1 = 0;
+		long roundStartTicks = 0;
 
 		Hashtable cfg = new Hashtable();
 
@@ -615,7 +615,7 @@ namespace Mravenci
 				}
 			}
 			// This timestamp is read by card_MouseUp.
-			atime1 = DateTime.Now.Ticks;
+			roundStartTicks = DateTime.Now.Ticks;
 		}
 
 		private void checkResources()
@@ -1014,8 +1014,8 @@ namespace Mravenci
 
 		private string getCard(int round)
 		{
-			int r = random.Next(0, crds.Count);
-			string g = crds[r].ToString();
+			int r = random.Next(0, cardIds.Count);
+			string g = cardIds[r].ToString();
 
 			Card card = (Card)cards[g];
 
@@ -1024,7 +1024,7 @@ namespace Mravenci
 			if (hasResourcesOnly)
 			{
 			if (!((Player)p[ap]).checkCardResources(card))
-				foreach (string id in crds)
+				foreach (string id in cardIds)
 					if (((Player)p[ap]).checkCardResources((Card)cards[id]))
 						return getCard(round);
 			}
@@ -1055,9 +1055,9 @@ namespace Mravenci
 				Card card = new Card();
 
 				string tag = "";
-				string scne = "";
+				string section = "";
 				string langReal = "";
-				string currentPlayer = "";
+				string playerConn = "";
 				string score = "0";
 
 				log("loadXML "+currentDir+ @"\" + project + ".xml");
@@ -1078,11 +1078,11 @@ namespace Mravenci
 							switch(r.Name)
 							{
 								case "conf":
-									scne = "conf";
+									section = "conf";
 								break;
 
 								case "cards":
-									scne = "cards";
+									section = "cards";
 									break;
 
 								case "logicard":
@@ -1091,14 +1091,14 @@ namespace Mravenci
 								break;
 
 								case "player":
-									currentPlayer = "";
+									playerConn = "";
 									tag = r.Name;
 									// The attribute value "ai" or "ai1" marks a computer player.
 									// The score attribute feeds the saved wins.
 									while (r.MoveToNextAttribute())
 									{
-										if (r.Value == "ai1") currentPlayer = "ai";
-										if (r.Value == "ai") currentPlayer = "ai";
+										if (r.Value == "ai1") playerConn = "ai";
+										if (r.Value == "ai") playerConn = "ai";
 										if (r.Name=="score")
 											score = r.Value;
 									}
@@ -1118,7 +1118,7 @@ namespace Mravenci
 							}
 							break;
 						case XmlNodeType.Text:
-							if (scne == "cards") card.add(tag, r.Value);
+							if (section == "cards") card.add(tag, r.Value);
 								switch (tag)
 								{
 									case "ap":
@@ -1130,7 +1130,7 @@ namespace Mravenci
 									break;
 
 									case "player":
-										p.Add(new Player(r.Value, currentPlayer, score));
+										p.Add(new Player(r.Value, playerConn, score));
 									break;
 
 									case "mode":
@@ -1155,7 +1155,7 @@ namespace Mravenci
 									break;
 
 									case "sound":
-									if (scne=="conf")
+									if (section=="conf")
 									{
 										this.playSound = r.Value=="0"||r.Value==""||r.Value=="no"||r.Value=="ne"||r.Value=="false"?false:true;
 										this.PlaySoundSwitch.Checked = this.playSound;
@@ -1166,7 +1166,7 @@ namespace Mravenci
 						// A card is committed on </card>. A repeated id is logged and skipped, and
 						// the first definition wins.
 						case XmlNodeType.EndElement:
-							if (scne == "cards")
+							if (section == "cards")
 							if (r.Name == "card")
 							{
 								// When <id>.png is missing, the card back stands in for the image
@@ -1185,7 +1185,7 @@ namespace Mravenci
 								{
 								maxCardLevel = System.Math.Max(maxCardLevel, card.level);
 								cards.Add(card.id, card);
-								crds.Add(card.id);
+								cardIds.Add(card.id);
 								}
 
 								card = new Card();
@@ -1352,8 +1352,8 @@ namespace Mravenci
 
 		private void card_MouseUp(object sender, MouseEventArgs e)
 		{
-			long ts = atime1 - DateTime.Now.Ticks;
-			atime1 = 0;
+			long ts = roundStartTicks - DateTime.Now.Ticks;
+			roundStartTicks = 0;
 			int card;
 			bool hasRes;
 
@@ -2122,7 +2122,7 @@ namespace Mravenci
 			this.menuItem4.Enabled = false;
 			this.menuItem1.Enabled = false;
 			if (!cardPanel.Visible)
-				cardPanel.Tag="hhh";
+				cardPanel.Tag="hidden";
 			cardPanel.Visible = false;
 			about.BringToFront();
 			about.Dock = DockStyle.Fill;
@@ -2131,7 +2131,7 @@ namespace Mravenci
 			{
 			about.Visible = false;
 
-			if (cardPanel.Tag!=null && cardPanel.Tag.ToString()=="hhh")
+			if (cardPanel.Tag!=null && cardPanel.Tag.ToString()=="hidden")
 			{
 				cardPanel.Tag="";
 			}
@@ -2372,9 +2372,9 @@ namespace Mravenci
 				def = 10;
 			}
 
-			public bool checkCardResources(int i, Hashtable cardx)
+			public bool checkCardResources(int i, Hashtable deck)
 			{
-				Card c = (Card)cardx[cards[i]];
+				Card c = (Card)deck[cards[i]];
 				return checkCardResources(c);	
 			}
 
