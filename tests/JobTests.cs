@@ -9,7 +9,7 @@ using Xunit;
 namespace Mravenci.Tests
 {
 	/// <summary>
-	/// One test a job of shared/JOBS.md, each through the form as Program.Main creates it.
+	/// One test a job that the program offers, each through the form as Program.Main creates it.
 	/// </summary>
 	public class JobTests
 	{
@@ -21,9 +21,9 @@ namespace Mravenci.Tests
 		[Fact]
 		public void ProjectOpensWithTitlePictureAndTitle()
 		{
-			using (Table t = new Table("job1").Open())
+			using (Table t = new Table("title").Open())
 			{
-				Assert.Equal("Test job1", t.Form.Text);
+				Assert.Equal("Test title", t.Form.Text);
 				Assert.NotNull(((PictureBox)t.Get("bg")).Image);
 				Assert.Equal("Nová", ((MenuItem)t.Get("menuItem2")).Text);
 				Assert.Equal(3, ((Hashtable)t.Get("cards")).Count);
@@ -33,7 +33,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void NoArgumentTakesTheXmlBesideTheProgramAndAMissingOneIsReported()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "logicard-job2");
+			string dir = Path.Combine(Path.GetTempPath(), "logicard-noarg");
 			Directory.CreateDirectory(dir);
 			foreach (string f in Directory.GetFiles(Table.Dir))
 				if (f.EndsWith(".dll") || f.EndsWith(".so") || Path.GetFileName(f).StartsWith("Logicard.exe"))
@@ -61,7 +61,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void TitleThenIntroThenTableWithBothHandsDealt()
 		{
-			using (Table t = new Table("job3").Open())
+			using (Table t = new Table("intro").Open())
 			{
 				PictureBox bg = (PictureBox)t.Get("bg");
 				t.Key(Keys.Escape);
@@ -79,7 +79,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void NewGameResetsBothSidesAndCountsTheMatch()
 		{
-			using (Table t = new Table("job4", Table.Players + "<matches>0</matches>").Open())
+			using (Table t = new Table("newgame", Table.Players + "<matches>0</matches>").Open())
 			{
 				((MenuItem)t.Get("menuItem2")).PerformClick();
 				Assert.True(((Panel)t.Get("cardPanel")).Visible);
@@ -98,7 +98,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void PlayingACardPaysAppliesAndPassesTheTurn()
 		{
-			using (Table t = new Table("job5").Start())
+			using (Table t = new Table("play").Start())
 			{
 				t.Hand(0, "z");
 				t.Hand(1, "x");
@@ -114,7 +114,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void RightClickDiscardsAndPassesTheTurn()
 		{
-			using (Table t = new Table("job6").Start())
+			using (Table t = new Table("discard").Start())
 			{
 				t.Hand(0, "z");
 				t.Hand(1, "x");
@@ -127,7 +127,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void InfoBoxOpensStepsAndToggles()
 		{
-			using (Table t = new Table("job7").Start())
+			using (Table t = new Table("info").Start())
 			{
 				t.Hand(0, "z", "x");
 				Panel info = (Panel)t.Get("cardInfo");
@@ -152,7 +152,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void ComputerPlaysAfterTheHuman()
 		{
-			using (Table t = new Table("job8").Start())
+			using (Table t = new Table("computer").Start())
 			{
 				t.Hand(0, "z");
 				t.Hand(1, "u");
@@ -166,7 +166,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void GameEndsWithTheWinnerSavedAndAClickStartsAnother()
 		{
-			using (Table t = new Table("job9").Start())
+			using (Table t = new Table("end").Start())
 			{
 				t.Hand(0, "u");
 				t.P(1).tgt = 3;
@@ -185,7 +185,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void AboutOpensAndAClickClosesIt()
 		{
-			using (Table t = new Table("job10").Start())
+			using (Table t = new Table("about").Start())
 			{
 				PictureBox about = (PictureBox)t.Get("about");
 				t.Key(Keys.F1);
@@ -200,7 +200,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void SoundSwitchIsSavedAndCardsPlayTheirSound()
 		{
-			using (Table t = new Table("job11", Table.Players + "<sound>1</sound>").Open())
+			using (Table t = new Table("sound", Table.Players + "<sound>1</sound>").Open())
 			{
 				CheckBox sound = (CheckBox)t.Get("PlaySoundSwitch");
 				sound.Checked = false;
@@ -222,7 +222,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void EscapeTwiceExits()
 		{
-			using (Table t = new Table("job12").Start())
+			using (Table t = new Table("exit").Start())
 			{
 				t.Key(Keys.Escape);
 				t.Key(Keys.A);
@@ -238,11 +238,11 @@ namespace Mravenci.Tests
 		[Fact]
 		public void ProjectSettingsDealAffordableCardsOnlyAndLog()
 		{
-			using (Table t = new Table("_job13", Table.Players + "<mode>hasres</mode>").Start())
+			using (Table t = new Table("_settings", Table.Players + "<mode>hasres</mode>").Start())
 			{
 				Assert.DoesNotContain("x", t.P(0).cards);
 				Assert.DoesNotContain("x", t.P(1).cards);
-				Assert.Contains("loadXML", File.ReadAllText("_job13.log"));
+				Assert.Contains("loadXML", File.ReadAllText("_settings.log"));
 				// With nothing in the deck affordable any more, the drawn card stands.
 				t.Hand(0, "z");
 				t.Hand(1, "x");

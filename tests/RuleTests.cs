@@ -19,7 +19,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void CardEffectsPayProduceStealClampAndAttackTheWallFirst()
 		{
-			using (Table t = new Table("rule1", Table.Players, Effects).Start())
+			using (Table t = new Table("effects", Table.Players, Effects).Start())
 			{
 				t.P(1).res3 = 4;
 				t.Call("doAction", 0, "m");
@@ -37,7 +37,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void GameEndsOnTheOpponentsTowerBelowOneOrOwnAbove99()
 		{
-			using (Table t = new Table("rule2", Table.Players, Effects).Start())
+			using (Table t = new Table("towers", Table.Players, Effects).Start())
 			{
 				t.P(1).tgt = 11;
 				t.P(1).def = 0;
@@ -58,7 +58,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void AGameOnTheComputersTurnBeginsWithItsMove()
 		{
-			using (Table t = new Table("rule3", Table.Players + "<ap>1</ap>", "<card><id>w</id><res1c>1</res1c><att2>40</att2></card>").Open())
+			using (Table t = new Table("computerstarts", Table.Players + "<ap>1</ap>", "<card><id>w</id><res1c>1</res1c><att2>40</att2></card>").Open())
 			{
 				Assert.Contains("Vyhrál Počítač.", Table.Modal(() => { t.Key(Keys.A); t.Key(Keys.A); }));
 				Assert.Contains("Vyhrál Počítač.", Table.Modal(() => JobTests.Click((PictureBox)t.Get("bg"))));
@@ -83,7 +83,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void HigherLevelsAreDealtMoreRarely()
 		{
-			using (Table t = new Table("rule4", Table.Players, "<card><id>a</id><level>1</level></card><card><id>c</id><level>3</level></card>").Start())
+			using (Table t = new Table("levels", Table.Players, "<card><id>a</id><level>1</level></card><card><id>c</id><level>3</level></card>").Start())
 			{
 				t.Set("random", new Random(4));
 				int rare = 0;
@@ -101,7 +101,7 @@ namespace Mravenci.Tests
 			string conf = "<ap>1</ap><mode>HasRes</mode><debug>1</debug><matches>7</matches><sound>ne</sound>"
 				+ "<lang a=\"x\" b=\"New\">Nova</lang>";
 			string cards = "<card><id>d</id><res1c>1</res1c></card><card><id>d</id><res1c>9</res1c></card>";
-			using (Table t = new Table("rule5", conf, cards).Open())
+			using (Table t = new Table("xml", conf, cards).Open())
 			{
 				Hashtable deck = (Hashtable)t.Get("cards");
 				Assert.Single(deck);
@@ -121,7 +121,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void AMissingNodeIsAppendedEmpty()
 		{
-			using (Table t = new Table("rule6").Start())
+			using (Table t = new Table("missingnode").Start())
 				Assert.Equal("", t.Saved("/logicard/conf/matches"));
 		}
 
@@ -152,7 +152,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void ComputerPicksByCostTowerAndWall()
 		{
-			using (Table t = new Table("rule7", Table.Players, Choices).Start())
+			using (Table t = new Table("choices", Table.Players, Choices).Start())
 			{
 				// The most expensive, the later of two at 7.
 				Logicard.Player ai = Ai(t, 10, 30, 10, "c3", "q7", "p7", "x");
@@ -172,7 +172,7 @@ namespace Mravenci.Tests
 		[Fact]
 		public void NumberKeyTwicePlaysEnterPlaysAndBackspaceDiscards()
 		{
-			using (Table t = new Table("rule8").Start())
+			using (Table t = new Table("keys").Start())
 			{
 				t.Hand(0, "z");
 				t.Hand(1, "x");

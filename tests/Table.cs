@@ -94,7 +94,7 @@ namespace Mravenci.Tests
 		/// <summary>Gives player i a hand of eight cards; the last id fills the rest.</summary>
 		public void Hand(int i, params string[] ids)
 		{
-			for (int c = 0; c < 8; c++)
+			for (int c = 0; c < P(i).cards.Length; c++)
 				P(i).cards[c] = ids[Math.Min(c, ids.Length - 1)];
 		}
 
